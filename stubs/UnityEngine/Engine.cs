@@ -34,6 +34,8 @@ namespace UnityEngine
 
         /// <summary>Where the engine's log lines go.</summary>
         public static Action<string> Output = Console.WriteLine;
+        /// <summary>The host's part of each frame, after Update: what physics and the player would do.</summary>
+        public static Action OnFrame;
         /// <summary>The scene loaded last.</summary>
         public static string LoadedScene { get; private set; }
         /// <summary>True once Application.Quit went through without being cancelled.</summary>
@@ -109,6 +111,7 @@ namespace UnityEngine
 
             foreach (MonoBehaviour mb in Behaviours())
                 if (Live(mb)) Send(mb, "Update", null);
+            OnFrame?.Invoke();
 
             foreach (Coroutine c in _coroutines.ToArray())
             {
@@ -409,6 +412,7 @@ namespace UnityEngine
             {
                 clone = CloneTree(src, null, map, pairs);
                 foreach (var p in pairs) CopyFields(p.Item1, p.Item2, map);
+                foreach (var p in pairs) p.Item2.Remap(o => map.TryGetValue(o, out Object m) ? m : o);
                 clone.name = src.name + "(Clone)";
                 if (position.HasValue) clone.transform.position = position.Value;
                 if (rotation.HasValue) clone.transform.rotation = rotation.Value;

@@ -162,6 +162,8 @@ namespace UnityEngine
 
         /// <summary>Called by the engine when the component's object becomes active in the hierarchy.</summary>
         internal virtual void OnActivated() { }
+        /// <summary>Called on a clone: points references it keeps of its own at the clone's objects.</summary>
+        internal virtual void Remap(Func<Object, Object> map) { }
     }
 
     public class Behaviour : Component

@@ -102,6 +102,10 @@ namespace UnityEngine
         public bool GetBool(string name) { return _bools.TryGetValue(name, out bool v) && v; }
 
         internal override void OnActivated() { Fire(null); }
+        internal override void Remap(Func<Object, Object> map)
+        {
+            _events = _events.ConvertAll(e => (e.parameter, e.delay, (GameObject)map(e.target), e.method));
+        }
 
         void Fire(string parameter)
         {
