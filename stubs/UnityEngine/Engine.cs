@@ -453,7 +453,7 @@ namespace UnityEngine
                 bool engineType = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!engineType && !f.IsPublic || f.IsNotSerialized || f.IsInitOnly) continue;
+                    if (!engineType && !f.IsPublic || f.IsInitOnly) continue;
                     f.SetValue(dst, CopyValue(f.GetValue(src), map));
                 }
             }
