@@ -275,7 +275,7 @@ public class LeaderboardManager : MonoBehaviour
                 localRank = i;
                 newEntry.isLocalRecord = true;
                 // push the entries down one step in the local list
-                for (int j = _localRecords[gameMode_].Count-1; j > i; j--)
+                for (int j = _localRecords[gameMode_].Count-1; j >= i; j--)
                 {
                     if (j >= 4)
                         continue;
@@ -307,6 +307,7 @@ public class LeaderboardManager : MonoBehaviour
             else if ( _localRecords[gameMode_][i].score == newEntry.score )
             {
                 // don't save if score is the same.
+                saved = true;
                 break;
             }
         }
