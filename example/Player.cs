@@ -15,7 +15,7 @@ public class Player
     public const float FlightTime = 3f;
 
     readonly TextWriter _out;
-    readonly Dictionary<PoolItem, float> _launched = new Dictionary<PoolItem, float>();
+    readonly List<(PoolItem ball, float time)> _launched = new List<(PoolItem, float)>();
     GameObject _gazed;
     PoolItem _onRim;
 
@@ -81,10 +81,10 @@ public class Player
         return true;
     }
 
-    /// <summary>Balls launched and neither scored nor landed, oldest first.</summary>
+    /// <summary>Balls launched before this frame and neither scored nor landed, oldest first.</summary>
     IEnumerable<PoolItem> BallsInPlay()
     {
-        return _launched.Keys.Where(b => b._gameObject.activeSelf && b._ballScript.IsVirgin());
+        return _launched.Where(l => l.time < Time.time && l.ball._ballScript.IsVirgin()).Select(l => l.ball);
     }
 
     bool ThroughRing(bool down)
@@ -150,12 +150,12 @@ public class Player
         else _gazed = null;
 
         if (PoolManager._activePool == null) return;
-        foreach (PoolItem ball in _launched.Keys.ToArray())
-            if (ball == null || !PoolManager._activePool.Contains(ball)) _launched.Remove(ball);
+        _launched.RemoveAll(l => l.ball == null || !PoolManager._activePool.Contains(l.ball));
         foreach (PoolItem ball in PoolManager._activePool.ToArray())
+            if (!_launched.Any(l => l.ball == ball)) _launched.Add((ball, Time.time));
+        foreach ((PoolItem ball, float time) in _launched.ToArray())
         {
-            if (!_launched.ContainsKey(ball)) { _launched[ball] = Time.time; continue; }
-            if (ball._ballScript.terrainTouchCount > 0 || Time.time - _launched[ball] < FlightTime) continue;
+            if (ball._ballScript.terrainTouchCount > 0 || Time.time - time < FlightTime) continue;
             if (ball == _onRim) Release();
             Transform ground = GameObject.Find("TerrainColliders").transform.GetChild(0);
             ball._transform.position = new Vector3(ball._transform.position.x, 0f, ball._transform.position.z);

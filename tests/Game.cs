@@ -84,7 +84,19 @@ public sealed class Game : IDisposable
     public static string Text(string path) => Find<TextMeshPro>(path).text;
 
     /// <summary>From the main menu, gazes at a button until it triggers.</summary>
-    public Game Choose(string button) => Do("look " + button, "wait 2", "away");
+    public Game Choose(string button) => Do("look " + button, "wait 2.2", "away");
+
+    /// <summary>Runs frames until a ball is launched and has had its first frame, at most 5 s.</summary>
+    public static PoolItem NextBall()
+    {
+        for (int i = 0; i < 300; i++)
+        {
+            PoolItem ball = PoolManager._activePool.FirstOrDefault(b => b._ballScript.IsVirgin());
+            Engine.Step();
+            if (ball != null) return ball;
+        }
+        throw new Xunit.Sdk.XunitException("No ball launched");
+    }
 
     public void Dispose()
     {
