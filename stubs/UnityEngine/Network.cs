@@ -172,10 +172,11 @@ namespace UnityEngine
             Engine.SendToAll("OnMasterServerEvent", MasterServerEvent.RegistrationSucceeded);
         }
 
+        /// <summary>The list is received at once; OnMasterServerEvent tells the scripts in the next frame.</summary>
         public static void RequestHostList(string gameTypeName)
         {
             _received = _registered.Where(h => h.gameType == gameTypeName).ToList();
-            Engine.SendToAll("OnMasterServerEvent", MasterServerEvent.HostListReceived);
+            Engine.Schedule(null, 0f, () => Engine.SendToAll("OnMasterServerEvent", MasterServerEvent.HostListReceived));
         }
 
         public static HostData[] PollHostList() { return _received.ToArray(); }
