@@ -101,7 +101,7 @@ namespace UnityEngine
             if (mode != RPCMode.All && mode != RPCMode.AllBuffered && !(mode == RPCMode.Server && Network.isServer)) return;
             foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
             {
-                MethodInfo m = Engine.FindMethod(mb.GetType(), name);
+                MethodInfo m = mb.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 if (m == null || m.GetCustomAttribute<RPC>() == null) continue;
                 ParameterInfo[] ps = m.GetParameters();
                 object[] call = ps.Select((p, i) => i < args.Length ? Convert.ChangeType(args[i], p.ParameterType) : null).ToArray();
