@@ -192,6 +192,12 @@ public class PhaseManager : MonoBehaviour
             LeaderboardManager.instance.UploadScore(Globals.gameMode, Globals.playerScore);
         }
 
+        // A new best score of the session goes to the score server.
+        if (Globals.playerScore > Globals.bestScore) {
+            Globals.bestScore = Globals.playerScore;
+            StartCoroutine(FindObjectOfType<NetworkManager>().SendScore());
+        }
+
         AmbiantMusicManager.instance.MusicFadeOut();
 
         GameObject.FindWithTag("CrossHair").GetComponent<Renderer>().enabled = true;

@@ -86,6 +86,22 @@ public class BackendJobTests
     }
 
     [Fact]
+    public void ASentBestScoreTurnsQuittingIntoThePostGameScene()
+    {
+        using Game game = new Game(backend: true);
+        game.Do("wait 0.5").Choose("ultimate");
+        Game.NextBall();
+        game.Do("basket");
+        Game.NextBall();
+        game.Do("wait 3.2");
+        Assert.Equal(1, Globals.bestScore);
+        Assert.True(Session.instance.scoreSent);
+        Assert.Contains("URL=#http://scores.example/baskhead/save-score/", game.Output.ToString());
+        game.Do("quit", "wait 0.2");
+        Assert.Equal(Scenes.PostGame, Engine.LoadedScene);
+    }
+
+    [Fact]
     public void TheHostRegistersUnderItsExternalAddress()
     {
         using Game game = new Game(backend: true);

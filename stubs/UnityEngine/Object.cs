@@ -38,6 +38,12 @@ namespace UnityEngine
         public static Object Instantiate(Object original) { return Engine.Clone(original, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null); }
+        /// <summary>The first active one, or null.</summary>
+        public static T FindObjectOfType<T>() where T : Component
+        {
+            foreach (T c in Engine.All<T>()) if (c.gameObject.activeInHierarchy) return c;
+            return null;
+        }
     }
 
     public sealed class GameObject : Object
