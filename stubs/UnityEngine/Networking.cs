@@ -2,5 +2,5 @@
 // members they do not call. It draws nothing, plays no sound and simulates no physics.
 namespace UnityEngine.Networking
 {
-    public enum UnityWebRequestResult { InProgress, Success }
+    public class UnityWebRequest { }
 }
