@@ -353,8 +353,6 @@ namespace UnityEngine
             Schedule(owner, delay, () => Send(owner, methodName, null));
         }
 
-        internal static void CancelInvoke(MonoBehaviour owner) { _timers.RemoveAll(t => t.owner == (object)owner); }
-
         /// <summary>Runs an action after a delay of game time, unless its owner is destroyed first.</summary>
         public static void Schedule(Component owner, float delay, Action action) { _timers.Add((owner, time + delay, action)); }
 
@@ -495,6 +493,5 @@ namespace UnityEngine.SceneManagement
     {
         /// <summary>The scene loads once allowSceneActivation is true, at the start of a frame.</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName) { return Engine.LoadSceneAsync(sceneName); }
-        public static void LoadScene(string sceneName) { Engine.LoadScene(sceneName); }
     }
 }

@@ -99,7 +99,7 @@ namespace UnityEngine
         public void RPC(string name, RPCMode mode, params object[] args)
         {
             if (mode != RPCMode.All && mode != RPCMode.AllBuffered && !(mode == RPCMode.Server && Network.isServer)) return;
-            foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
+            foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
             {
                 MethodInfo m = mb.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 if (m == null || m.GetCustomAttribute<RPC>() == null) continue;
