@@ -91,7 +91,7 @@ public class Player
     {
         PoolItem ball = BallsInPlay().FirstOrDefault();
         if (ball == null) return Fail("No ball in play");
-        Transform ring = GameObject.FindWithTag("Hoop").transform.Find("HoopRing/RingCenter");
+        Transform ring = HoopPart("HoopRing/RingCenter");
         Collider goal = ring.GetComponent<Collider>();
         Vector3 step = ring.up * 0.2f;
         ball._transform.position = ring.position + (down ? step : -step);
@@ -100,6 +100,11 @@ public class Player
         ball._gameObject.SendMessage("OnTriggerExit", goal);
         if (ball == _onRim) Release();
         return true;
+    }
+
+    static Transform HoopPart(string path)
+    {
+        return GameObject.FindWithTag("Hoop").transform.Find(path);
     }
 
     static Collision Contact(Transform with, Vector3 velocity, Vector3 impulse)
@@ -118,7 +123,7 @@ public class Player
         PoolItem ball = BallsInPlay().FirstOrDefault(b => b != _onRim);
         if (ball == null) return Fail("No ball in play");
         if (_onRim != null) Release();
-        Transform rim = GameObject.FindWithTag("Hoop").transform.Find("RingCollider");
+        Transform rim = HoopPart("RingCollider");
         _onRim = ball;
         ball._transform.position = rim.position;
         ball._gameObject.SendMessage("OnCollisionEnter", Contact(rim, Vector3.down * 2f, Vector3.zero));
@@ -129,7 +134,7 @@ public class Player
     {
         PoolItem ball = _onRim;
         _onRim = null;
-        Transform rim = GameObject.FindWithTag("Hoop").transform.Find("RingCollider");
+        Transform rim = HoopPart("RingCollider");
         ball._gameObject.SendMessage("OnCollisionExit", Contact(rim, Vector3.zero, Vector3.zero));
     }
 
@@ -137,7 +142,7 @@ public class Player
     {
         PoolItem ball = BallsInPlay().FirstOrDefault();
         if (ball == null) return Fail("No ball in play");
-        Transform board = GameObject.FindWithTag("Hoop").transform.Find("HoopBackboard");
+        Transform board = HoopPart("HoopBackboard");
         ball._transform.position = board.position;
         ball._gameObject.SendMessage("OnCollisionEnter", Contact(board, board.forward * 8f, board.forward * impulse));
         return true;
@@ -161,7 +166,7 @@ public class Player
             ball._transform.position = new Vector3(ball._transform.position.x, 0f, ball._transform.position.z);
             ball._gameObject.SendMessage("OnCollisionEnter", Contact(ground, Vector3.down * 7.5f, Vector3.up * 4f));
         }
-        if (_onRim != null) _onRim._gameObject.SendMessage("OnCollisionStay", Contact(GameObject.FindWithTag("Hoop").transform.Find("RingCollider"), Vector3.zero, Vector3.zero));
+        if (_onRim != null) _onRim._gameObject.SendMessage("OnCollisionStay", Contact(HoopPart("RingCollider"), Vector3.zero, Vector3.zero));
     }
 
     static string TextOf(string path)
