@@ -17,5 +17,11 @@ public static class Program
             if (Console.IsInputRedirected) Console.WriteLine("> " + line);
             player.Execute(line);
         }
+        // The input's end closes the game as closing the Unity player does, with time for the quit handlers.
+        if (!Engine.HasQuit)
+        {
+            Application.Quit();
+            Engine.Run(0.2f);
+        }
     }
 }

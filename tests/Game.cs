@@ -49,7 +49,7 @@ public sealed class Game : IDisposable
         if (backend) _backend = Backend.Start(new[] { "--port", Port.ToString() }.Concat(settings).ToArray());
         Scenes.Register();
         _player = new Player(Output);
-        Engine.LoadScene(scene);
+        if (scene != null) Engine.LoadScene(scene);
     }
 
     /// <summary>Static state of the game's scripts back to how a new run starts.</summary>

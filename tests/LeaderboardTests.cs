@@ -46,6 +46,27 @@ public class LeaderboardTests
     }
 
     [Fact]
+    public void AnExampleSessionWhoseInputEndsWithoutQuitIsClosedAndKeepsItsLocalRecord()
+    {
+        string dataPath;
+        using (Game game = new Game(scene: null))
+        {
+            dataPath = game.DataPath;
+            TextReader input = Console.In;
+            TextWriter output = Console.Out;
+            Console.SetIn(new StringReader("wait 3.5\nlook Button\nwait 2\nlook arcade\nwait 3.5\nbasket\nwait 63\n"));
+            Console.SetOut(game.Output);
+            try { Program.Main(); }
+            finally { Console.SetIn(input); Console.SetOut(output); }
+        }
+        using (Game game = new Game(dataPath: dataPath))
+        {
+            game.Do("wait 0.5");
+            Assert.Equal(new[] { "130" }, LocalLines());
+        }
+    }
+
+    [Fact]
     public void ANewLocalRecordPushesTheOthersDownAndAnEqualScoreIsNotAdded()
     {
         using Game game = new Game();
