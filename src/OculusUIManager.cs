@@ -44,7 +44,7 @@ public class OculusUIManager : MonoBehaviour
 		_hiddenPosLogo = _displayedPosLogo + Vector3.up * 8;
 		_desiredPosLogo = _hiddenPosLogo;
 
-		_logo.position = _hiddenPosLogo;
+		if (_logo != null) _logo.position = _hiddenPosLogo;
 
 		// We go through the menu container to build an array of the menus and their buttons and their initial position
 		for (int i = 0; i < _menuContainer.childCount; i++) 
@@ -87,7 +87,7 @@ public class OculusUIManager : MonoBehaviour
 	
 	void Update () 
 	{
-		Vector3 dir = _desiredPosLogo - _logo.position;
+		Vector3 dir = (_logo != null) ? _desiredPosLogo - _logo.position : Vector3.zero;
 		if(dir.magnitude > 0.1f)
 		{
 			// Each frame the logo moves a fraction of the remaining gap, easing out and stopping

@@ -69,9 +69,12 @@ public class OculusUIManagerOld : MonoBehaviour
 		_hiddenPosLogo = _displayedPosLogo + Vector3.up * 8;
 		_desiredPosLogo = _hiddenPosLogo;
 
-		_logo.position = _hiddenPosLogo;
+		if (_logo != null) 
+		{
+			_logo.position = _hiddenPosLogo;
 
-		Debug.Log(_logo + " pos " + _logo.position + " disp " + _displayedPosLogo + " hid " + _hiddenPosLogo);
+			Debug.Log(_logo + " pos " + _logo.position + " disp " + _displayedPosLogo + " hid " + _hiddenPosLogo);
+		}
 
 		if (_challengeButton) 
 		{

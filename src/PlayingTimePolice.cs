@@ -71,9 +71,9 @@ public class PlayingTimePolice : MonoBehaviour
         _today = DateTime.Today.ToString("yyyyMMdd");
 
         if (www.error == null) {
-            if (www.text != null) {
+            if (www.text != null && Int32.TryParse(www.text, out int timestamp)) {
                 // The timestamp is converted to a local-time date string.
-                _today = TimeFromUnixTimestamp(Int32.Parse(www.text)).ToLocalTime().ToString("yyyyMMdd");
+                _today = TimeFromUnixTimestamp(timestamp).ToLocalTime().ToString("yyyyMMdd");
                 _serverDateFound = true;
                 _requestStatus = RequestStatus.Succeeded;
             } else {

@@ -70,9 +70,11 @@ public class RollingMessage : MonoBehaviour
 			}
 			_displayedText = _messageToDisplay.Substring (_cursorPosition, nbBefore);
 
+			// Only the characters before the cursor wrap in, so a message shorter than the window shows
+			// once.
 			int nbAfter = 0;
 			if (nbBefore < _characterAmountToDisplay) {
-				nbAfter = _characterAmountToDisplay - nbBefore;
+				nbAfter = Mathf.Min (_characterAmountToDisplay - nbBefore, _cursorPosition);
 				_displayedText += _messageToDisplay.Substring (0, nbAfter);
 			}
 

@@ -24,7 +24,7 @@ public class ScoreboardSynchronization : MonoBehaviour
     }
 
     [RPC]
-    private void DoUpdateTime(int remainingSeconds)
+    private void DoUpdateTime(float remainingSeconds)
     {
         ScoreBoard.Instance.DoUpdateTime(remainingSeconds);
     }

@@ -1,4 +1,8 @@
 using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using UnityEngine;
 
 public class BackendJobTests
@@ -25,6 +29,14 @@ public class BackendJobTests
     }
 
     [Fact]
+    public void AMessageShorterThanTheWindowIsShownWhole()
+    {
+        using Game game = new Game(backend: true, settings: new[] { "--message", "Short news" });
+        game.Do("wait 0.5");
+        Assert.Equal("Short news", Game.Text("RollingMessage"));
+    }
+
+    [Fact]
     public void TheSponsorBannerIsDownloadedCachedOnDiskAndSetOnItsMaterial()
     {
         byte[] banner = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "billboards.jpg"));
@@ -43,12 +55,12 @@ public class BackendJobTests
         }
     }
 
-    static Game WithPrefs(string lastPlayingDate, out string dataPath)
+    static Game WithPrefs(string lastPlayingDate, out string dataPath, bool backend = true)
     {
         dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString());
         Directory.CreateDirectory(dataPath);
         File.WriteAllLines(Path.Combine(dataPath, "prefs"), new[] { "s\tLastPlayingDate\t" + lastPlayingDate, "i\tRemainingPlayTime\t300" });
-        return new Game(backend: true, dataPath: dataPath);
+        return new Game(backend: backend, dataPath: dataPath);
     }
 
     [Fact]
@@ -57,6 +69,20 @@ public class BackendJobTests
         using Game game = WithPrefs("20200101", out _);
         game.Do("wait 0.5");
         Assert.Equal(DateTime.Now.ToString("yyyyMMdd"), PlayerPrefs.GetString("LastPlayingDate"));
+        Assert.Equal(0, PlayerPrefs.GetInt("RemainingPlayTime"));
+    }
+
+    [Fact]
+    public void ATimeServerAnswerThatIsNoTimestampLeavesTheDevicesDate()
+    {
+        using Game game = WithPrefs("20200101", out _, backend: false);
+        WebApplicationBuilder builder = WebApplication.CreateBuilder();
+        builder.WebHost.UseUrls("http://127.0.0.1:" + Game.Port);
+        using WebApplication page = builder.Build();
+        page.Run(context => context.Response.WriteAsync("<html>Service unavailable</html>"));
+        page.Start();
+        game.Do("wait 0.5");
+        Assert.Equal(DateTime.Today.ToString("yyyyMMdd"), PlayerPrefs.GetString("LastPlayingDate"));
         Assert.Equal(0, PlayerPrefs.GetInt("RemainingPlayTime"));
     }
 

@@ -14,7 +14,7 @@ using UnityEngine;
 /// </summary>
 public sealed class Game : IDisposable
 {
-    static readonly int Port;
+    public static readonly int Port;
     static readonly List<(FieldInfo field, object value)> InitialState = new List<(FieldInfo, object)>();
     readonly WebApplication _backend;
     readonly Player _player;

@@ -42,6 +42,16 @@ public class IntroAndMenuTests
     }
 
     [Fact]
+    public void TheMainMenuOpensWithoutALogo()
+    {
+        using Game game = new Game();
+        OculusUIManager.instance._logo = null;
+        game.Do("wait 1");
+        Assert.All(GameObject.Find("OculusUIManager/Menus/MainMenu").GetComponentsInChildren<FocusButton>(), b => Assert.True(b._isOn));
+        Assert.DoesNotContain("Exception", game.Output.ToString());
+    }
+
+    [Fact]
     public void MenuActionsOpenMenusAndAClickCompletesTheMeter()
     {
         using Game game = new Game();

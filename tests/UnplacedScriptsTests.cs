@@ -4,8 +4,8 @@ using UnityEngine;
 /// <summary>Scripts that no scene of the game holds run when attached to an object.</summary>
 public class UnplacedScriptsTests
 {
-    [Fact]
-    public void TheOldUiManagerHidesItsButtonsThenStartsTheChosenMode()
+    [Theory, InlineData(true), InlineData(false)]
+    public void TheOldUiManagerHidesItsButtonsThenStartsTheChosenMode(bool logo)
     {
         using Game game = new Game();
         game.Do("wait 0.5");
@@ -21,7 +21,7 @@ public class UnplacedScriptsTests
             focus.AddComponent<FocusButton>();
         }
         OculusUIManagerOld ui = new GameObject("Old UI").AddComponent<OculusUIManagerOld>();
-        ui._logo = new GameObject("Old logo").transform;
+        if (logo) ui._logo = new GameObject("Old logo").transform;
         ui._buttons = buttons;
         game.Do("wait 1");
         Assert.True(buttons[0].GetComponentInChildren<SphereCollider>().enabled);
@@ -32,6 +32,7 @@ public class UnplacedScriptsTests
         Assert.Equal("ultimate", Globals.gameMode);
         Assert.Equal(Phase.Playing, Globals.phase);
         Assert.True(buttons[0].transform.position.x < -2.5f);
+        Assert.DoesNotContain("Exception", game.Output.ToString());
     }
 
     [Fact]
@@ -125,5 +126,12 @@ public class UnplacedScriptsTests
         Assert.Equal(130, Globals.playerScore);
         Assert.Equal("01", Game.Text("Scoreboard/HomeScore"));
         Assert.NotNull(GameObject.Find("Shine(Clone)"));
+
+        // The survival time goes to the peers with its hundredths.
+        Globals.phase = Phase.Paused;
+        Globals.gameMode = "survival";
+        Timer.instance.AddTime(7.456f - Timer.instance.GetTime());
+        Engine.Step();
+        Assert.Equal("07:45", Game.Text("Scoreboard/Time"));
     }
 }
