@@ -79,8 +79,9 @@ public class BallLife : MonoBehaviour {
     public void OnCollisionStay(Collision collision)
     {
         int grabBonus = GrabBonus();
-        // Live rim-hold label, shown only while the ball is still in play and has not scored.
-        if (grabBonus > 0 && !hasScored && terrainTouchCount < 1)
+        // Live rim-hold label, shown only while the ball is still in play and has not scored, and
+        // only where the hoop was found (not on mobile).
+        if (grabBonus > 0 && !hasScored && terrainTouchCount < 1 && null != ringSphere)
         {
             if (null == _grabFeedback)
             {
@@ -113,7 +114,7 @@ public class BallLife : MonoBehaviour {
     {
         if (null != _grabFeedback)
         {
-            Destroy(_grabFeedback.gameObject);
+            Destroy(_grabFeedback.transform.parent.parent.gameObject);
             _grabFeedback = null;
         }
     }
@@ -147,8 +148,7 @@ public class BallLife : MonoBehaviour {
 
                 if (null != _grabFeedback)
                 {
-                    // The label hangs two levels below the feedback root, so the root is destroyed
-                    // here. Other paths destroy only the text object.
+                    // The label hangs two levels below the feedback root, so the root is destroyed.
                     Destroy(_grabFeedback.transform.parent.parent.gameObject);
                     _grabFeedback = null;
                 }
@@ -300,7 +300,7 @@ public class BallLife : MonoBehaviour {
 
                             if (null != _grabFeedback)
                             {
-                                Destroy(_grabFeedback.gameObject);
+                                Destroy(_grabFeedback.transform.parent.parent.gameObject);
                                 _grabFeedback = null;
                             }
 
@@ -569,7 +569,7 @@ public class BallLife : MonoBehaviour {
 
         if (null != _grabFeedback)
         {
-            Destroy(_grabFeedback.gameObject);
+            Destroy(_grabFeedback.transform.parent.parent.gameObject);
             _grabFeedback = null;
         }
     }

@@ -17,6 +17,8 @@ public class Mobile3dDrawing : MonoBehaviour {
                 Ray ray = _cam.ScreenPointToRay(new Vector3(touch.position.x, touch.position.y, 0));
                 //	Do simple unselected raycast to see if we hit anything else before this.
                 hits = Physics.RaycastAll(ray);
+                // RaycastAll returns its hits in no set order: the nearest goes first.
+                Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
                 if(hits.Length > 0) {
                     Network.Instantiate(Resources.Load("Marker"), hits[0].point, Quaternion.identity, 0);
                 }

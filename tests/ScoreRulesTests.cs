@@ -42,7 +42,7 @@ public class ScoreRulesTests
     {
         using Game game = new Game();
         game.Choose("arcade");
-        Game.NextBall();
+        PoolItem held = Game.NextBall();
         game.Do("rim", "wait 0.7");
         Assert.Contains("+70", Labels());
         game.Do("wait 0.3", "basket");
@@ -51,11 +51,25 @@ public class ScoreRulesTests
         Assert.Equal(0, Globals.swishCount);
         Assert.Equal(1f, Globals.rimshotDuration, 1);
         Assert.Contains("<size=-12>Rimshot</size> +100", Labels());
+        game.Do("wait 0.1");
+        Assert.Null(held._transform.Find("VisualFeedbackFixed(Clone)"));
 
         Game.NextBall();
         game.Do("reverse");
         Assert.Equal(200, Globals.playerScore);
         Assert.DoesNotContain(PoolManager._activePool, b => b._ballScript.IsVirgin());
+    }
+
+    [Fact]
+    public void OnMobileABallHeldOnTheRimShowsNoLabel()
+    {
+        using Game game = new Game();
+        game.Choose("arcade");
+        while (!PoolManager._activePool.Any()) Engine.Step();
+        Globals.isMobile = true;
+        game.Do("wait 0.1", "rim", "wait 0.7");
+        Assert.Empty(Labels());
+        Assert.DoesNotContain("in BallLife.OnCollisionStay", game.Output.ToString());
     }
 
     [Fact]

@@ -81,6 +81,9 @@ public class UnplacedScriptsTests
         using Game game = new Game();
         game.Do("wait 0.5");
         Network.Instantiate(Resources.Load("Launcher"), Vector3.zero, Quaternion.identity, 0);
+        GameObject wall = new GameObject("Wall");
+        wall.transform.position = new Vector3(0, 0, 20);
+        wall.AddComponent<SphereCollider>().radius = 2f;
         GameObject table = new GameObject("Table");
         table.transform.position = new Vector3(0, 0, 5);
         table.AddComponent<SphereCollider>().radius = 2f;
@@ -98,7 +101,8 @@ public class UnplacedScriptsTests
         Assert.NotNull(GameObject.Find("BallLaunching(Clone)"));
         Engine.SetTouches(new Touch { position = new Vector2(1100, 600), phase = TouchPhase.Moved }, new Touch { position = new Vector2(960, 540), phase = TouchPhase.Moved });
         Engine.Step();
-        Assert.NotNull(GameObject.Find("Marker(Clone)"));
+        // The marker goes on the nearest surface under the finger.
+        Assert.Equal(3f, Engine.Objects.Last(o => o.name == "Marker(Clone)").transform.position.z, 2);
         Engine.SetTouches(new Touch { position = new Vector2(1100, 600), phase = TouchPhase.Ended });
         game.Do("wait 0.1");
         Engine.SetTouches();

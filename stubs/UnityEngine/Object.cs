@@ -1,5 +1,6 @@
 // Stand-in for Unity's Object, GameObject, Component, Behaviour and MonoBehaviour, with Unity's null
-// (a destroyed object equals null). It draws nothing, plays no sound and simulates no physics.
+// (a destroyed object, or a component made with new, equals null). It draws nothing, plays no sound
+// and simulates no physics.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,7 +15,8 @@ namespace UnityEngine
 
         public virtual string name { get { return _name; } set { _name = value; } }
 
-        static bool IsNull(Object o) { return ReferenceEquals(o, null) || o._destroyed; }
+        // A component made with new, on no GameObject, has no engine object behind it: it equals null too.
+        static bool IsNull(Object o) { return ReferenceEquals(o, null) || o._destroyed || (o is Component c && c._gameObject == null); }
         public static bool operator ==(Object a, Object b)
         {
             bool an = IsNull(a), bn = IsNull(b);

@@ -214,13 +214,16 @@ namespace UnityEngine
     /// <summary>Rays against the active sphere colliders only.</summary>
     public static class Physics
     {
+        /// <summary>The nearest hit.</summary>
         public static bool Raycast(Ray ray, out RaycastHit hit)
         {
             RaycastHit[] hits = RaycastAll(ray);
+            Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
             hit = hits.Length > 0 ? hits[0] : default(RaycastHit);
             return hits.Length > 0;
         }
 
+        /// <summary>Every hit, in no set order, as Unity documents: here the colliders' order.</summary>
         public static RaycastHit[] RaycastAll(Ray ray)
         {
             List<RaycastHit> hits = new List<RaycastHit>();
@@ -239,7 +242,6 @@ namespace UnityEngine
                 if (d < 0) continue;
                 hits.Add(new RaycastHit { point = ray.GetPoint(d), distance = d, collider = s });
             }
-            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
         }
     }
