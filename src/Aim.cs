@@ -39,7 +39,7 @@ public class Aim : MonoBehaviour {
 					// touch-down hit point.
 					Vector3 dir = hit.point - _lastPosition;
 					BufferPush (dir);
-					_lastPosition = _currentBall.transform.position;
+					_lastPosition = hit.point;
 					_currentBall.transform.position = hit.point;
 				} else
 					DestroyFakeBall ();

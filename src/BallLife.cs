@@ -370,8 +370,7 @@ public class BallLife : MonoBehaviour {
     }
 
     /// <summary>
-    /// Also advances combo state in Globals, so call it once per basket. The rugby bonus is shown
-    /// but not summed.
+    /// Also advances combo state in Globals, so call it once per basket.
     /// </summary>
     int ScoreCalculator(bool visualFeedback_ = false)
     {
@@ -418,7 +417,7 @@ public class BallLife : MonoBehaviour {
                 }
             }
         }
-        return ballScore + combo + swishBonus + grabBonus + goldenBonus;
+        return ballScore + combo + swishBonus + grabBonus + rugbyBonus + goldenBonus;
     }
 
     private static int SCORE_ball = 100;

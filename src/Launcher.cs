@@ -184,7 +184,7 @@ public class Launcher : MonoBehaviour
             Debug.LogError("Wrong platform set in Launcher");
             _platform = Platform.Mobile;
         }
-        else if ( _platform == Platform.Console )
+        if ( _platform == Platform.Console )
         {
             randAngle = 0.046f;  // if Console (because of higher power)
         }

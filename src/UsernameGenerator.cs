@@ -62,13 +62,13 @@ public class UsernameGenerator : MonoBehaviour {
 
 		// Keep the order and number of Random calls; changing them changes which name a given seed
 		// produces.
-		string pseudo = _nounBis[ Random.Range(0, _nounBis.Length-1) ];
+		string pseudo = _nounBis[ Random.Range(0, _nounBis.Length) ];
 		// About 30% of names become noun plus suffix, the rest prefix plus noun, never both. For
 		// example "Tiny" + "Panda" + 42 gives "TinyPanda42".
 		if( Random.value < 0.3f ) {
-			pseudo += _suffixBis[Random.Range(0, _suffixBis.Length-1 )];
+			pseudo += _suffixBis[Random.Range(0, _suffixBis.Length )];
 		} else {
-			pseudo = _prefixBis[Random.Range(0, _prefixBis.Length-1 )]+pseudo;
+			pseudo = _prefixBis[Random.Range(0, _prefixBis.Length )]+pseudo;
 		}
 		// Appends an integer from 10 to 98, since the upper bound of the int overload is
 		// exclusive.
@@ -85,9 +85,9 @@ public class UsernameGenerator : MonoBehaviour {
 		if( seed_ != 0 ) {
 			Random.seed = seed_;
 		}
-		string pseudo = _prefix1[Random.Range(0, _prefix1.Length-1 )];
-		string n1 = _noun1[Random.Range(0, _noun1.Length-1 )];
-		string s1 = _suffix1[Random.Range(0, _suffix1.Length-1 )];
+		string pseudo = _prefix1[Random.Range(0, _prefix1.Length )];
+		string n1 = _noun1[Random.Range(0, _noun1.Length )];
+		string s1 = _suffix1[Random.Range(0, _suffix1.Length )];
 		string s2 = "";
 		float p = Random.value;
 		// p below 2/24 (about 8.3%) adds a number, and the next 2/24 adds a _suffix2 tag.
@@ -95,7 +95,7 @@ public class UsernameGenerator : MonoBehaviour {
 		if( p < 2f/24f ) {
 			s2 = Random.Range(10, 99).ToString();
 		} else if( p < 4f/24f ) {
-			s2 = _suffix2[Random.Range(0, _suffix2.Length-1 )];
+			s2 = _suffix2[Random.Range(0, _suffix2.Length )];
 		}
 		pseudo = pseudo+n1+s1+s2;
 		

@@ -7,7 +7,7 @@ public class ScoreRulesTests
         .Select(o => o.GetComponentInChildren<TextMeshPro>().text).ToArray();
 
     [Fact]
-    public void EachBasketAddsItsCombosSwishAndGoldenBonusesAndShowsTheRugbyOneUnsummed()
+    public void EachBasketAddsItsCombosSwishGoldenAndRugbyBonuses()
     {
         using Game game = new Game();
         game.Choose("arcade");
@@ -18,7 +18,7 @@ public class ScoreRulesTests
             PoolItem ball = Game.NextBall();
             int before = Globals.playerScore;
             game.Do("basket");
-            int expected = 130 + 20 * id + (ball._ballType == BallType.Golden ? 200 : 0);
+            int expected = 130 + 20 * id + (ball._ballType == BallType.Golden ? 200 : 0) + (ball._ballType == BallType.Rugby ? 50 : 0);
             Assert.Equal(expected, Globals.playerScore - before);
             Assert.Contains("<size=-12>Swish</size> +30", Labels());
             if (id > 0) Assert.Contains("<size=-12>Combo</size> +" + 20 * id, Labels());
