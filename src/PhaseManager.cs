@@ -19,7 +19,7 @@ public class PhaseManager : MonoBehaviour
 
     private float _gameDuration;
 
-    private List<GameObject> _backgroundImpactList = new List<GameObject>();
+    private List<GameObject> _backboardImpactList = new List<GameObject>();
 
     private float _remainingPlayTime = 5400f;
 
@@ -365,17 +365,16 @@ public class PhaseManager : MonoBehaviour
     }
 
     public void StoreBackboardImpact(GameObject obj_) {
-        _backgroundImpactList.Add(obj_);
+        _backboardImpactList.Add(obj_);
     }
 
     public void ClearBackboardImpacts() {
-        int decrement = _backgroundImpactList.Count - 1;
         // Every stored impact is destroyed immediately and the list is emptied, so calling this
         // twice is harmless.
-        for (int i = decrement; i >= 0; i--) {
-            DestroyImmediate(_backgroundImpactList[i]);
+        for (int i = _backboardImpactList.Count - 1; i >= 0; i--) {
+            DestroyImmediate(_backboardImpactList[i]);
         }
-        _backgroundImpactList.Clear();
+        _backboardImpactList.Clear();
     }
 
     public float GetGameDuration() {
