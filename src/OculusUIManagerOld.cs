@@ -113,7 +113,7 @@ public class OculusUIManagerOld : MonoBehaviour
 				// Alpha is 0 at the hidden x and 1 at the displayed x. The square root makes it
 				// rise early, so halfway gives about 0.71.
 				float alpha = ((_challengeButton.transform.position.x - _hiddenPos.x)/(_displayedPos.x - _hiddenPos.x));
-				alpha = (float) Mathf.Sqrt(alpha);
+				alpha = Mathf.Sqrt(alpha);
 
 				AnimateUI(moveX, alpha);
 

@@ -157,7 +157,7 @@ namespace SimpleJSON
             // Binary layout is a tag byte, an int32 count, then each key string followed by that
             // child's own serialization.
             aWriter.Write((byte)JSONBinaryTag.Class);
-            aWriter.Write((int)m_Dict.Count);
+            aWriter.Write(m_Dict.Count);
             foreach (string K in m_Dict.Keys)
             {
                 aWriter.Write(K);
