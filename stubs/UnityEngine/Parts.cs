@@ -111,10 +111,7 @@ namespace UnityEngine
         {
             foreach (var e in _events)
                 if (e.parameter == parameter)
-                {
-                    var ev = e;
-                    Engine.Schedule(this, ev.delay, () => { if (ev.target) ev.target.SendMessage(ev.method); });
-                }
+                    Engine.Schedule(this, e.delay, () => { if (e.target) e.target.SendMessage(e.method); });
         }
     }
 
