@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Hosting;
 using UnityEngine;
 
-public class BackendJobTests
+public class BackendTests
 {
     const string Message = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
 
